@@ -1,0 +1,6 @@
+namespace VelraTro.Security.Hardware.ValnoRio.Abstractions
+{
+    public interface IModelBinderFactory : Security.IModelBinderFactory
+    {
+    }
+}
