@@ -1,4 +1,5 @@
 using VelraTro.Model;
+using Polly;
 using VelraTro.Security;
 using System;
 using System.Collections.Generic;
@@ -28,5 +29,25 @@ namespace Microsoft.Extensions.DependencyInjection
            HttpStatusCode.ServiceUnavailable, // 503
            HttpStatusCode.GatewayTimeout // 504
         };
+
+        public static IServiceCollection AddValnoRio(this IServiceCollection services)
+        {
+            foreach (Type type in ThisTypes())
+            {
+                foreach (Type serviceType in type.GetInterfaces().Where(i => i.Implemented<IDependency>()))
+                {
+                    services.AddTransient(serviceType, type);
+                }
+            }
+            foreach (Type type in ThisAssembly.ExportedTypes.Where(t => t.IsClass && !t.IsAbstract && HardwareServiceType.IsAssignableFrom(t)))
+            {
+                services.AddTransient(HardwareServiceType, type);
+            }
+            services.AddTransient<VelraTro.Security.Hardware.ValnoRio.Abstractions.IModelBinderFactory, VelraTro.Security.Hardware.ValnoRio.ModelBinderFactory>();
+            services.AddHttpClient(VelraTro.Security.Hardware.ValnoRio.PullSubscriberService.ProviderName)
+                .AddPolicyHandler(Policy.HandleResult<HttpResponseMessage>(response => httpStatusCodesWorthRetrying.Contains(response.StatusCode))
+                    .WaitAndRetryAsync(3, attempt => TimeSpan.FromMilliseconds(200 * attempt)));
+            return services;
+        }
     }
 }
