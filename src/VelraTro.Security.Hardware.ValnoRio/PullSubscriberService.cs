@@ -47,7 +47,7 @@ namespace VelraTro.Security.Hardware.ValnoRio
             {
                 try
                 {
-                    Uri url = new Uri(BASE_URL, "lm/open");
+                    Uri url = new Uri(http.BaseAddress ?? BASE_URL, "lm/open");
                     using (HttpRequestMessage message = new HttpRequestMessage(HttpMethod.Post, url))
                     {
                         message.Content = new StringContent(JsonConvert.SerializeObject(new PullRequest { Cert = cert, Channel = channel }, Constant.WebApiSerializerSettings), Encoding.UTF8, "application/json");

@@ -35,14 +35,16 @@ namespace ValnoRio.Tests
     public class HostTests
     {
         internal static WebApplicationFactory<Program> Host(RecordingHandle handle, HttpMessageHandler vendor = null)
-            => new WebApplicationFactory<Program>().WithWebHostBuilder(builder => builder.ConfigureTestServices(services =>
-            {
-                services.AddSingleton<IScrewNutHandle>(handle);
-                if (vendor != null)
+            => new WebApplicationFactory<Program>().WithWebHostBuilder(builder => builder
+                .UseSetting("ValnoRio:BaseUrl", "http://127.0.0.1:5301/api/")
+                .ConfigureTestServices(services =>
                 {
-                    services.AddHttpClient("ValnoRio").ConfigurePrimaryHttpMessageHandler(() => vendor);
-                }
-            }));
+                    services.AddSingleton<IScrewNutHandle>(handle);
+                    if (vendor != null)
+                    {
+                        services.AddHttpClient("ValnoRio").ConfigurePrimaryHttpMessageHandler(() => vendor);
+                    }
+                }));
 
         private static StringContent Json(string json) => new StringContent(json, Encoding.UTF8, "application/json");
 
