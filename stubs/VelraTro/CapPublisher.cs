@@ -30,6 +30,7 @@ namespace VelraTro.CAP
 
         public async Task PublishAsync(string name, object content)
         {
+            JToken message = JToken.FromObject(content);
             using (IServiceScope scope = _provider.CreateScope())
             {
                 foreach (IBaseSubscriberService subscriber in scope.ServiceProvider.GetServices<IBaseSubscriberService>())
@@ -39,7 +40,7 @@ namespace VelraTro.CAP
                     {
                         try
                         {
-                            await (Task)method.Invoke(subscriber, Bind(method.GetParameters(), JToken.FromObject(content)));
+                            await (Task)method.Invoke(subscriber, Bind(method.GetParameters(), message));
                         }
                         catch (Exception e)
                         {
