@@ -8,6 +8,10 @@ namespace System
     {
         internal static string ToBinary(this decimal value)
         {
+            if (value == decimal.Zero)
+            {
+                return new string('0', 32);
+            }
             char[] arr = new char[32];
             if (value < decimal.Zero)
             {
