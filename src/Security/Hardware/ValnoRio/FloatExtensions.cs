@@ -8,64 +8,64 @@ namespace System
     {
         internal static string ToBinary(this decimal value)
         {
-            if (value == decimal.Zero)
+            if (value == 0m)
             {
                 return new string('0', 32);
             }
             char[] arr = new char[32];
-            if (value < decimal.Zero)
+            if (value < 0m)
             {
                 arr[0] = '1';
-                value = value * decimal.MinusOne;
+                value = -value;
             }
             else
             {
                 arr[0] = '0';
             }
-            int temp = 0;
-            if (value >= decimal.One)
+            int exponent = 0;
+            if (value >= 1m)
             {
-                while (value >= new decimal(2))
+                while (value >= 2m)
                 {
-                    temp++;
-                    value = value / new decimal(2);
+                    exponent++;
+                    value = value / 2m;
                 }
             }
             else
             {
-                while (value < decimal.One)
+                while (value < 1m)
                 {
-                    temp++;
-                    value = value * new decimal(2);
+                    exponent++;
+                    value = value * 2m;
                 }
-                temp = 128 - temp + 128;
+                exponent = 128 - exponent + 128;
             }
-            temp = temp + 127;
-            for (int temp0 = 8; temp0 >= 1; temp0--)
+            exponent = exponent + 127;
+            for (int bit = 8; bit >= 1; bit--)
             {
-                if (temp % 2 == 0)
+                if (exponent % 2 == 0)
                 {
-                    arr[temp0] = '0';
+                    arr[bit] = '0';
                 }
                 else
                 {
-                    arr[temp0] = '1';
+                    arr[bit] = '1';
                 }
-                temp /= 2;
+                exponent /= 2;
             }
-            value = value - decimal.One;
-            decimal tempValue = decimal.One;
-            for (int temp0 = 9; temp0 < 32; temp0++)
+            value = value - 1m;
+            decimal weight = 1m;
+            for (int bit = 9; bit < 32; bit++)
             {
-                tempValue /= new decimal(2);
-                if (value >= tempValue)
+                weight /= 2m;
+                if (value >= weight)
                 {
-                    value -= tempValue;
-                    arr[temp0] = '1';
+                    value -= weight;
+                    arr[bit] = '1';
                 }
                 else
                 {
-                    arr[temp0] = '0';
+                    arr[bit] = '0';
                 }
             }
             return new string(arr);
@@ -74,46 +74,46 @@ namespace System
         internal static decimal ToDecimal(this string value)
         {
             char[] arr = new char[32];
-            for (int temp = 0; temp < 32; temp++)
+            for (int bit = 0; bit < 32; bit++)
             {
-                arr[temp] = value[temp];
+                arr[bit] = value[bit];
             }
-            decimal result = decimal.One;
-            decimal resultTemp = decimal.One;
-            for (int temp = 9; temp < 32; temp++)
+            decimal result = 1m;
+            decimal weight = 1m;
+            for (int bit = 9; bit < 32; bit++)
             {
-                resultTemp /= new decimal(2);
-                if (arr[temp] == '1')
+                weight /= 2m;
+                if (arr[bit] == '1')
                 {
-                    result += resultTemp;
+                    result += weight;
                 }
             }
-            int result2 = 0;
-            int temp0 = 1;
-            for (int temp = 8; temp >= 1; temp--)
+            int exponent = 0;
+            int bitValue = 1;
+            for (int bit = 8; bit >= 1; bit--)
             {
-                if (arr[temp] == '1')
+                if (arr[bit] == '1')
                 {
-                    result2 = result2 + temp0;
+                    exponent = exponent + bitValue;
                 }
-                temp0 *= 2;
+                bitValue *= 2;
             }
-            if (result2 >= 127)
+            if (exponent >= 127)
             {
-                result2 = result2 - 127;
+                exponent = exponent - 127;
             }
             else
             {
-                result2 = result2 + 256;
-                result2 = result2 - 127;
-                result2 = 128 - (result2 - 128);
-                result2 = result2 * -1;
+                exponent = exponent + 256;
+                exponent = exponent - 127;
+                exponent = 128 - (exponent - 128);
+                exponent = exponent * -1;
             }
             if (arr[0] == '1')
             {
-                result = result * decimal.MinusOne;
+                result = -result;
             }
-            result *= (decimal)System.Math.Pow(2, result2);
+            result *= (decimal)Math.Pow(2, exponent);
             return result;
         }
 
@@ -124,11 +124,11 @@ namespace System
             {
                 if (value.Vt == 1)
                 {
-                    result = System.ObjectExtentions.ChangeType<TValue>(value.Value);
+                    result = value.Value.ChangeType<TValue>();
                 }
                 else
                 {
-                    result = System.ObjectExtentions.ChangeType<TValue>(System.Convert.ToString(value.Value, 2).PadLeft(32, '0').ToDecimal());
+                    result = System.Convert.ToString(value.Value, 2).PadLeft(32, '0').ToDecimal().ChangeType<TValue>();
                 }
             }
             return result;
