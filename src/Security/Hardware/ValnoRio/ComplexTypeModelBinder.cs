@@ -18,10 +18,10 @@ namespace VelraTro.Security.Hardware.ValnoRio
 
         public override (string type, byte[] stream) ConvertStream(byte[] buffer, Encoding encoding)
         {
-            int rightPad = Array.IndexOf(buffer, (byte)0);
-            string typeName = encoding.GetString(buffer, 0, rightPad);
+            int separatorIndex = Array.IndexOf(buffer, (byte)0);
+            string typeName = encoding.GetString(buffer, 0, separatorIndex);
 
-            byte[] raw = buffer.Skip(rightPad + 1).ToArray();
+            byte[] raw = buffer.Skip(separatorIndex + 1).ToArray();
             try
             {
                 raw = Convert.FromBase64String(encoding.GetString(raw));
