@@ -106,7 +106,7 @@ namespace VelraTro.Security.Hardware.ValnoRio
 
         private async Task<bool> ExecuteAsync<TModel>(DeviceType type, string dataType, TModel model) where TModel : IHardwareEntity
         {
-            object res = await (Task<object>)this._provider.GetHardwareService(new DeviceModel { DeviceType = type, ProducerCode = ProviderName })
+            object res = await this._provider.GetHardwareService(new DeviceModel { DeviceType = type, ProducerCode = ProviderName })
                 .ExecuteAsync<TModel>(dataType, model);
 
             return res.ChangeType<bool>();
